@@ -9,7 +9,7 @@ using Evleno.TFS4JIRA.CheckInPolicy.PolicyHelper;
 namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
 {
     [Serializable]
-    public class JiraIssuesPolicy : PolicyBase
+    public partial class JiraIssuesPolicy : PolicyBase
     {
         public string JiraURL = "";
         public bool ScanCheckInComment = true;
@@ -21,6 +21,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
         [NonSerialized]
         private JiraIssuesPolicyHelper jiraIssuesPolicyHelper;
 
+        //Gets a value indicating whether the user can edit the Policy settings.
         public override bool CanEdit
         {
             get { return true; }
@@ -31,16 +32,19 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
             get { return "TFS4JIRA EVLENO JIRA issue keys policy"; }
         }
 
+        //Gets a short, unique type name identifying the policy type.
         public override string Type
         {
             get { return "JIRA Issue Key Policy"; }
         }
 
+        //Gets a human readable description explaining the policy.
         public override string TypeDescription
         {
             get { return "This policy prevents users from checking in without associated issue keys"; }
         }
 
+        //Activates the Policy editor.
         public override bool Edit(IPolicyEditArgs policyEditArgs)
         {
             if (jiraIssuesPolicyHelper == null)
@@ -67,6 +71,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
             }
         }
 
+        //Evaluate the Policy.
         public override PolicyFailure[] Evaluate()
         {
             var checkInNotes = new Tuple<string, string>[0] as IEnumerable<Tuple<string, string>>;
@@ -79,6 +84,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
             return failures.Cast<PolicyFailure>().ToArray();
         }
 
+        //Activates the failure so that the user can resolve it.
         public override void Activate(PolicyFailure arg)
         {
             var failure = arg as JiraIssuesPolicyFailure;
@@ -89,6 +95,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
             }
         }
 
+        //Allows the policy to display help for a particular failure.
         public override void DisplayHelp(PolicyFailure failure)
         {
             try
@@ -101,10 +108,12 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
             }
         }
 
+        //Performs runtime initialization of the policy with the pending changes that will be checked-in.
         public override void Initialize(IPendingCheckin pendingCheckin)
         {
             base.Initialize(pendingCheckin);
 
+            //create instance of JiraIssuesPolicyHelper only after policy is fully initialized
             if (jiraIssuesPolicyHelper == null)
             {
                 jiraIssuesPolicyHelper = new JiraIssuesPolicyHelper();

@@ -88,7 +88,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.Settings
             SettingsViewModel.AllowEdit = false;
             SettingsViewModel.ErrorMessage = "";
             SettingsViewModel.SuccessMessage = "";
-            pictureBoxLoading.Image = Resources.Animation;
+            pictureBoxLoading.Image = Properties.Resources.Animation;
 
             var worker = new BackgroundWorker();
             worker.DoWork += (s, ev) =>
@@ -114,7 +114,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.Settings
 
         private void Hyperlink_OnRequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(new ProcessStartInfo("explorer.exe", Resources.WikiHomeUrl));
+            Process.Start(new ProcessStartInfo("explorer.exe", Properties.Resources.WikiHomeUrl));
         }
     }
 }

@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+
+namespace Evleno.TFS4JIRA.CheckInPolicy.PolicyHelper
+{
+    /// <summary>
+    /// Each user's own JIRA login, kept in the user's application data folder.
+    /// </summary>
+    public class LocalCheckInPolicySettings
+    {
+        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(LocalCheckInPolicySettings));
+
+        public string JiraUrl { get; set; }
+        public string Login { get; set; }
+        public string Password { get; set; }
+
+        private static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+            "Evleno", "TFS4JIRA", "LocalCheckInPolicySettings.xml");
+
+        public void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            using (var stream = File.Create(FilePath))
+                Serializer.Serialize(stream, this);
+        }
+
+        //The stored login when it was saved for this JIRA URL, else an empty one.
+        public static LocalCheckInPolicySettings Load(string jiraUrl)
+        {
+            LocalCheckInPolicySettings settings = null;
+            if (File.Exists(FilePath))
+            {
+                using (var stream = File.OpenRead(FilePath))
+                    settings = (LocalCheckInPolicySettings) Serializer.Deserialize(stream);
+            }
+
+            if (settings == null || settings.JiraUrl != jiraUrl)
+                settings = new LocalCheckInPolicySettings { Login = "", Password = "" };
+            settings.JiraUrl = jiraUrl;
+            return settings;
+        }
+    }
+}
