@@ -25,6 +25,8 @@ namespace JiraIssuesPolicy.Tests
         public void CheckInPassesWithKnownKeysAndFailsNamingAnUnknownKey()
         {
             SaveLogin(Url, "secret");
+            Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Evleno", "TFS4JIRA", "LocalCheckInPolicySettings.xml")));
             var policy = new Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy.JiraIssuesPolicy { JiraURL = Url };
 
             policy.Initialize(new PendingCheckin("ABC-1 and ABC-2 fixed"));

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Serialization;
 
 namespace Evleno.TFS4JIRA.CheckInPolicy.PolicyHelper
@@ -13,7 +15,15 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.PolicyHelper
 
         public string JiraUrl { get; set; }
         public string Login { get; set; }
+        [XmlIgnore]
         public string Password { get; set; }
+
+        //The password as the file holds it: encrypted for the current user (DPAPI), never in plain text.
+        public string ProtectedPassword
+        {
+            get => Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(Password ?? ""), null, DataProtectionScope.CurrentUser));
+            set => Password = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
+        }
 
         private static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
             "Evleno", "TFS4JIRA", "LocalCheckInPolicySettings.xml");
