@@ -56,8 +56,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
                 select note.Name;
             var jiraSettings = GetGlobalPolicySettings();
             
-            var editResult = jiraIssuesPolicyHelper.Edit(jiraSettings, checkInNoteNames);
-            if (editResult)
+            if (jiraIssuesPolicyHelper.Edit(jiraSettings, checkInNoteNames))
             {
                 JiraURL = jiraSettings.JiraUrl;
                 ScanCheckInComment = jiraSettings.ScanCheckInComment;
@@ -74,7 +73,7 @@ namespace Evleno.TFS4JIRA.CheckInPolicy.JiraIssuesPolicy
         //Evaluate the Policy.
         public override PolicyFailure[] Evaluate()
         {
-            var checkInNotes = new Tuple<string, string>[0] as IEnumerable<Tuple<string, string>>;
+            IEnumerable<Tuple<string, string>> checkInNotes = new Tuple<string, string>[0];
             if (PendingCheckin.CheckinNotes.CheckinNotes != null)
                 checkInNotes = PendingCheckin.CheckinNotes.CheckinNotes.Values.Select(note => new Tuple<string, string>(note.Name, note.Value));
 
